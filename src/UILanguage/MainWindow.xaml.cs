@@ -55,6 +55,19 @@ public partial class MainWindow : Window {
 
 	public static Observable<LanguageItem> SelectedValue { get; set; }
 }
+public class LanguageItem {
+
+	private readonly string name;
+
+	public LanguageItem(string code, string name) {
+		Code = code;
+		this.name = name;
+	}
+
+	public string Code { get; }
+
+	public override string ToString() => name;
+}
 public class Observable<T> : INotifyPropertyChanged {
 
 	private T value;

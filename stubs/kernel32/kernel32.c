@@ -58,7 +58,7 @@ static int next_line(Reader *r)
         trim(&r->value, &r->value_length);
         r->kind = 0;
     }
-    trim(&r->name, &r->name_length);
+    if (r->kind != -1) trim(&r->name, &r->name_length);
     return 1;
 }
 

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Text;
 using IniFilesNativeMethods;
@@ -61,11 +62,15 @@ namespace Talsatec
         {
             try
             {
-                NativeMethods.WritePrivateProfileString(section, key, value, iniFilePath);
+                // A false result means nothing was written, for example when the folder is missing.
+                if (!NativeMethods.WritePrivateProfileString(section, key, value, iniFilePath))
+                {
+                    throw new Win32Exception();
+                }
             }
             catch (Exception exception)
             {
-                new Exception("Error writing ini file: " + iniFilePath + " > [" + section + "] > " + key, exception);
+                throw new Exception("Error writing ini file: " + iniFilePath + " > [" + section + "] > " + key, exception);
             }
         }
 

@@ -14,7 +14,7 @@ namespace IniFilesNativeMethods
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, EntryPoint = "GetPrivateProfileStringW")]
         public static extern int GetPrivateProfileString(string section, string key, string defaultValue, char[] returnedString, int size, string filePath);
 
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, EntryPoint = "WritePrivateProfileStringW")]
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, EntryPoint = "WritePrivateProfileStringW", SetLastError = true)]
         public static extern bool WritePrivateProfileString(string section, string key, string value, string filePath);
     }
 }

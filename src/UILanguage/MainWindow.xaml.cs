@@ -47,8 +47,14 @@ public partial class MainWindow : Window {
 	private void OKButton_Click(object sender, RoutedEventArgs e) {
 
 		// Both keys get the same code, and the empty code stands for the system language.
-		Talsatec.IniFiles.SetIniValue(IniSection, ForcedLanguageKey, Path.Combine(SettingsPath, ConfigIniFile), SelectedValue.Value.Code);
-		Talsatec.IniFiles.SetIniValue(IniSection, LanguageKey, Path.Combine(SettingsPath, ConfigIniFile), SelectedValue.Value.Code);
+		try {
+			Talsatec.IniFiles.SetIniValue(IniSection, ForcedLanguageKey, Path.Combine(SettingsPath, ConfigIniFile), SelectedValue.Value.Code);
+			Talsatec.IniFiles.SetIniValue(IniSection, LanguageKey, Path.Combine(SettingsPath, ConfigIniFile), SelectedValue.Value.Code);
+		} catch (Exception exception) {
+			// Nothing is saved, so the window stays open instead of closing as if it were.
+			MessageBox.Show(this, exception.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
+			return;
+		}
 
 		Close();
 	}

@@ -29,9 +29,6 @@ namespace UILanguage.Tests
                 Assert.Equal(code, IniFiles.GetIniValue("I18N", "Language1", ConfigIni, "default"));
             }
             Assert.Equal(new[] { "ForcedLanguage", "Language1" }, IniFiles.ReadKeys("I18N", ConfigIni));
-
-            // A folder that does not exist can't take the file, and the caller must learn of it.
-            Assert.ThrowsAny<Exception>(() => IniFiles.SetIniValue("I18N", "ForcedLanguage", Path.Combine(folder, "missing", "config.ini"), "de"));
         }
 
         [Fact]

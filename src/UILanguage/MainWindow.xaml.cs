@@ -51,7 +51,7 @@ public partial class MainWindow : Window {
 			Talsatec.IniFiles.SetIniValue(IniSection, ForcedLanguageKey, Path.Combine(SettingsPath, ConfigIniFile), SelectedValue.Value.Code);
 			Talsatec.IniFiles.SetIniValue(IniSection, LanguageKey, Path.Combine(SettingsPath, ConfigIniFile), SelectedValue.Value.Code);
 		} catch (Exception exception) {
-			// Nothing is saved, so the window stays open instead of closing as if it were.
+			// The choice was not fully saved, so the window stays open instead of closing as if it were.
 			MessageBox.Show(this, exception.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
 			return;
 		}

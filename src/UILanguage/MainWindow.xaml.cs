@@ -94,7 +94,7 @@ public class Observable<T> : INotifyPropertyChanged {
 	/// <summary>
 	/// The event always names Value, whatever name is passed in.
 	/// </summary>
-	void OnPropertyChanged(string status) => PropertyChanged?.Invoke(this, new(nameof(Value)));
+	void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new(nameof(Value)));
 
 	public static implicit operator T(Observable<T> val) => val.value;
 }
